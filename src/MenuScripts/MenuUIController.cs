@@ -295,7 +295,7 @@ public class MenuUIController : MonoBehaviour {
 		mapStageText.text = "S-" + gameController.actualLevel + "-" + gameController.actualSection;
 	}
 
-	void SetText()
+	public void SetText()
 	{
 		ResetStageText();
 		mapBtnText.text = LocalizationManager.instance.GetText(LString.MAP);

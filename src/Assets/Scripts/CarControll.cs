@@ -115,7 +115,7 @@ public class CarControll : MonoBehaviour
         UnlockBrakes();
 
         groundLayerID = 1 << LayerMask.NameToLayer("Ground");
-        destObjLayerID = 1 << LayerMask.NameToLayer("Dest_obj");
+        destObjLayerID = 1 << LayerMask.NameToLayer("Dest_Obj");
 
         print(groundLayerID);
 

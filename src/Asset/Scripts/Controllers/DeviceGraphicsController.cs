@@ -15,6 +15,7 @@ public class DeviceGraphicsController : MonoBehaviour
     private void Awake()
     {
         SetGraphicsFilter();
+        gameController.qualityMode = quality;
     }
 
     private void SetGraphicsFilter()

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class TextManager : MonoBehaviour
 {
+    public MenuUIController menuUIController;
+
     public string GetText(string id)
     {
         return LocalizationManager.i.GetText(id).ToUpper();
@@ -15,6 +17,6 @@ public class TextManager : MonoBehaviour
 
     public void ReloadMenuTexts()
     {
-        
+        menuUIController.SetText();
     }
 }

@@ -1,0 +1,9 @@
+// Stand-in for the PlayerPrefsX helper: booleans kept as PlayerPrefs ints.
+using UnityEngine;
+
+public static class PlayerPrefsX
+{
+    public static void SetBool(string name, bool value) => PlayerPrefs.SetInt(name, value ? 1 : 0);
+
+    public static bool GetBool(string name) => PlayerPrefs.GetInt(name) == 1;
+}
