@@ -9,7 +9,6 @@ using UnityStandardAssets.Utility;
 // The host's part: builds the scenes "Menu" and "lvl_L_S" from the game's real components, wired as the scenes would be.
 public static class Scenes
 {
-    static GameObject prefabs;
 
     public static void Register()
     {
@@ -60,14 +59,13 @@ public static class Scenes
         foreach (UnityEngine.Object o in objects) ((o as GameObject) ?? ((Component)o).gameObject).SetActive(false);
     }
 
-    static GameObject Prefabs()
+    static void Prefabs()
     {
-        if (prefabs) return prefabs;
-        prefabs = Obj("Prefabs", null, 0, 0, false);
+        if (carPrefabsBuilt[0]) return;
+        GameObject prefabs = Obj("Prefabs", null, 0, 0, false);
         UnityEngine.Object.DontDestroyOnLoad(prefabs);
         string[] names = { "MiniCooper", "Dodge", "Porsche", "Mercedes" };
-        for (int i = 0; i < 4; i++) BuildCar(names[i], i == 3);
-        return prefabs;
+        for (int i = 0; i < 4; i++) BuildCar(names[i], i == 3, prefabs.transform);
     }
 
     // The parts the garage and the map walk: graphics with its updates at child 0, wheel sprites at 1, 2 (and 3).
@@ -83,9 +81,9 @@ public static class Scenes
         return car;
     }
 
-    static void BuildCar(string name, bool threeWheels)
+    static void BuildCar(string name, bool threeWheels, Transform prefabs)
     {
-        GameObject car = Layer(CarGraphics(name, prefabs.transform, threeWheels, true), "CarAndCarParts");
+        GameObject car = Layer(CarGraphics(name, prefabs, threeWheels, true), "CarAndCarParts");
         car.tag = "Car";
         Rigidbody2D body = car.AddComponent<Rigidbody2D>();
         body.drag = 0.3f;
@@ -112,13 +110,13 @@ public static class Scenes
         Gun gun = weapon.AddComponent<Gun>();
         weapon.GetComponent<BoxCollider2D>().size = new Vector2(8, 3);
         gun.firePoint = Obj("firePoint", weapon.transform, 0.5f, 0).transform;
-        gun.muzzleFlashPrefab = Obj("muzzleFlash", prefabs.transform).transform;
+        gun.muzzleFlashPrefab = Obj("muzzleFlash", prefabs).transform;
         gun.gunAudioSource = weapon.AddComponent<AudioSource>();
         gun.gunFireAudio = new AudioClip { name = "gunFire" };
         carPrefabsBuilt[Array.IndexOf(new[] { "MiniCooper", "Dodge", "Porsche", "Mercedes" }, name)] = car;
     }
 
-    static readonly GameObject[] carPrefabsBuilt = new GameObject[4];
+    static GameObject[] carPrefabsBuilt = new GameObject[4];
 
     static GameObject Find(this Transform t, string name) =>
         t.Cast<Transform>().First(c => c.name == name).gameObject;

@@ -7,7 +7,7 @@ namespace UnityEngine.Analytics
 {
     public static class AnalyticsEvent
     {
-        public static readonly List<(string name, IDictionary<string, object> data)> events = new List<(string, IDictionary<string, object>)>();
+        public static List<(string name, IDictionary<string, object> data)> events = new List<(string, IDictionary<string, object>)>();
 
         public static void Custom(string customEventName, IDictionary<string, object> eventData)
         {

@@ -123,7 +123,7 @@ public class LTDescr
 
 public static class LeanTween
 {
-    static readonly List<LTDescr> tweens = new List<LTDescr>();
+    static List<LTDescr> tweens = new List<LTDescr>();
 
     static LTDescr Add(GameObject go, LTDescr.Kind kind, float time, Vector3 from = default, Vector3 to = default)
     {

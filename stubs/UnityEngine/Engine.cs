@@ -41,19 +41,19 @@ namespace UnityEngine
     {
         public const float frameTime = 1f / 60f;
         public const float fixedTime = 0.02f;
-        internal static readonly List<GameObject> objects = new List<GameObject>();
-        internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<Object> toDestroy = new List<Object>();
-        internal static readonly List<(float, Object)> timedDestroy = new List<(float, Object)>();
-        static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
-        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        internal static List<GameObject> objects = new List<GameObject>();
+        internal static List<Coroutine> coroutines = new List<Coroutine>();
+        internal static List<Object> toDestroy = new List<Object>();
+        internal static List<(float, Object)> timedDestroy = new List<(float, Object)>();
+        static Dictionary<string, Action> builders = new Dictionary<string, Action>();
+        static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal static bool loading;
         static string sceneToLoad;
         static float fixedAccumulator;
         public static int frameCount;
         public static bool quit;
         public static string sceneName;
-        public static readonly List<Exception> exceptions = new List<Exception>();
+        public static List<Exception> exceptions = new List<Exception>();
 
         public static void RegisterScene(string name, Action builder) => builders[name] = builder;
 

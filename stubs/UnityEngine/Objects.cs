@@ -63,7 +63,7 @@ namespace UnityEngine
                     bool own = t.Assembly != typeof(Object).Assembly;
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsNotSerialized || (own && !f.IsPublic)) continue;
+                        if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || (own && !f.IsPublic)) continue;
                         f.SetValue(to, Remap(f.GetValue(from), map));
                     }
                 }

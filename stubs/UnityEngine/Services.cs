@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        static Dictionary<string, object> values = new Dictionary<string, object>();
         static string loadedFrom;
 
         static string FilePath => Path.Combine(Application.persistentDataPath, "playerprefs.txt");
@@ -106,7 +106,7 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+        static JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
 
         public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), options);
 
@@ -156,7 +156,7 @@ namespace UnityEngine
     public static class GUI
     {
         // The labels of the last frame, so a run can read them.
-        public static readonly List<string> labels = new List<string>();
+        public static List<string> labels = new List<string>();
         public static void Label(Rect position, string text, GUIStyle style) => labels.Add(text);
     }
 

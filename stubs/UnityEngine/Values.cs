@@ -150,7 +150,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random random = new System.Random();
+        static System.Random random = new System.Random();
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
         public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
     }
@@ -170,7 +170,7 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        static readonly Dictionary<string, int> layers = new Dictionary<string, int>();
+        static Dictionary<string, int> layers = new Dictionary<string, int>();
         public int value;
 
         // The project's layer names get their indices from 8 on, on first use.

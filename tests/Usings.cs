@@ -1,0 +1,4 @@
+global using System.Linq;
+global using TMPro;
+global using UnityEngine;
+global using Xunit;
