@@ -27,11 +27,8 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             Instantiate(original, position, rotation, null);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            T copy = Clone(original, parent, true, position, rotation);
-            return copy;
-        }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
+            Clone(original, parent, true, position, rotation);
 
         public static void Destroy(Object obj) => Engine.toDestroy.Add(obj);
 
@@ -51,13 +48,9 @@ namespace UnityEngine
             GameObject root = original as GameObject ?? (original as Component).gameObject;
             var map = new Dictionary<Object, Object>();
             var pairs = new List<(Component from, Component to)>();
-            bool loading = Engine.loading;
-            Engine.loading = true;
             GameObject copy = CopyObject(root, map, pairs);
-            Engine.loading = loading;
             foreach (var (from, to) in pairs)
             {
-                if (from is Transform) continue;
                 for (Type t = from.GetType(); t != typeof(Component) && t != typeof(object); t = t.BaseType)
                 {
                     bool own = t.Assembly != typeof(Object).Assembly;
@@ -74,7 +67,7 @@ namespace UnityEngine
                 copy.transform.position = position;
                 copy.transform.rotation = rotation;
             }
-            if (!loading && copy.activeInHierarchy) Engine.Activate(copy);
+            if (!Engine.loading && copy.activeInHierarchy) Engine.Activate(copy);
             return (T)map[original];
         }
 

@@ -6,7 +6,6 @@ public class BigZombie : MonoBehaviour
     [Header("Body")]
     [Space(15)]
     public Rigidbody2D _rigidbody2D;
-    public int zombiesValue = 3;
 
     [Space(15)]
     public bool isGoal = true;
@@ -25,8 +24,8 @@ public class BigZombie : MonoBehaviour
             return;
         }
 
-        isGoal = false;
-        carController.zombiesHit += zombiesValue;
+        RemoveGoal();
+        carController.zombiesHit += 3;
         ApplyRagdol(collision.relativeVelocity);
     }
 
