@@ -272,6 +272,8 @@ public static class Scenes
         LevelMusicController music = Add<LevelMusicController>("LevelMusic");
         Fill(music);
         levelUI.levelMusicController = music;
+        levelUI.ammunationCounter = Obj("ammunationCounter", ui.transform);
+        Fill(levelUI, levelUI.ammunationCounter, "ammunationText");
         Fill(levelUI);
         Inactive(levelUI.glare, levelUI.text1, levelUI.text2, levelUI.text3, levelUI.UiBlockerGamePause, levelUI.UiBlockerPauseInstructions);
 

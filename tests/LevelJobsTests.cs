@@ -29,7 +29,7 @@ public class LevelJobsTests
         CarControll car = Play.Level();
 
         Assert.Equal("MiniCooper", car.name);
-        Assert.Equal(Vector3.zero, car.transform.position);
+        Assert.Equal(0f, car.transform.position.x);
         Assert.Equal((19f, 29f, 1.9f, true), (car.turboAccelaration, car.turboMaxSpeed, car.maxTurbo, car.isEnoughTurbo));
         Assert.Equal((11f, 10.25f, 0.43f, 17f), (car.maxFuel, car.accelerationRate, car.fuelBurnRate, car.maxSpeed));
         Assert.Equal(11f, car.curentFuel);

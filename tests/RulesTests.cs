@@ -195,8 +195,28 @@ public class RulesTests
         Play.Drive(0.5f);
         Assert.Equal(0f, car._rigidbody2D.velocity.x);
 
-        DestructableBase box = Scenes.BuildBox("Floor", null, 0, 9);
+        // The box and the car fall together from rest, the box under the wheels.
+        car._rigidbody2D.velocity = Vector2.zero;
+        DestructableBase box = Scenes.BuildBox("Floor", null, 0, car.transform.position.y - 1);
         Play.Run(0.5f);
+        Assert.True(car._rigidbody2D.velocity.x > 3);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void Gravity_BodiesFallBackAndRestOnTheGround_AndTheCarIsGroundedAgain()
+    {
+        Play.Returning();
+        CarControll car = Play.Level();
+        DestructableBase box = Scenes.BuildBox("Falling", null, -5, 4);
+        car.transform.position = new Vector3(0, 3, 0);
+        Play.Drive(0.3f);
+        Assert.Equal(0f, car._rigidbody2D.velocity.x);
+
+        Play.Run(1.5f);
+        Assert.Equal(-0.41f, box.transform.position.y, 3);
+        Assert.Equal(Vector2.zero, box._rigidbody2D.velocity);
+        Assert.Equal(0.09f, car.transform.position.y, 3);
         Assert.True(car._rigidbody2D.velocity.x > 3);
         Play.NoErrors();
     }

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine's 2D physics (UnityEngine): bodies moved by their forces, velocity and drag,
-// overlap queries by shape and layer, and trigger and collision enter messages. No gravity and no collision response.
+// Stand-in for the Unity engine's 2D physics (UnityEngine): bodies moved by gravity, their forces, velocity and drag,
+// resting on the ground (colliders without a body), overlap queries by shape and layer, and trigger and collision
+// enter messages. No collision response between bodies, no friction and no rotation from contacts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,6 +48,14 @@ namespace UnityEngine
             else torque += t;
         }
 
+        internal bool Falls => bodyType == RigidbodyType2D.Dynamic && !sleeping;
+
+        internal void Lift(float height)
+        {
+            transform.position += new Vector3(0, height, 0);
+            if (bodyVelocity.y < 0) bodyVelocity.y = 0;
+        }
+
         public void Sleep() => sleeping = true;
         public void WakeUp() => sleeping = false;
         public bool IsSleeping() => sleeping;
@@ -56,7 +65,7 @@ namespace UnityEngine
         {
             if (bodyType == RigidbodyType2D.Dynamic && !sleeping)
             {
-                bodyVelocity += force / mass * dt;
+                bodyVelocity += (force / mass + new Vector2(0, -9.81f)) * dt;
                 angularVelocity += torque / mass * Mathf.Rad2Deg * dt;
                 bodyVelocity *= 1f / (1f + drag * dt);
                 angularVelocity *= 1f / (1f + angularDrag * dt);
@@ -103,6 +112,14 @@ namespace UnityEngine
             return dx * dx + dy * dy <= r * r;
         }
 
+        // How deep this collider's bottom lies in a collider below it, or 0 when it is not over it.
+        internal float SinkInto(Collider2D ground)
+        {
+            Vector2 d = (Vector2)transform.position - (Vector2)ground.transform.position;
+            if (d.y <= 0 || Math.Abs(d.x) > HalfSize.x + Radius + ground.HalfSize.x + ground.Radius) return 0;
+            return Math.Max(ground.HalfSize.y + ground.Radius - (d.y - HalfSize.y - Radius), 0);
+        }
+
         Vector3 Scale => transform.lossyScale;
         internal float ScaleMax => Math.Max(Math.Abs(Scale.x), Math.Abs(Scale.y));
         internal Vector2 ScaleAbs => new Vector2(Math.Abs(Scale.x), Math.Abs(Scale.y));
@@ -134,6 +151,9 @@ namespace UnityEngine
 
     public static class Physics2D
     {
+        // Unity keeps a body resting on the ground this deep in it, so that overlap queries still find the ground.
+        const float ContactOverlap = 0.01f;
+
         static HashSet<(int, int)> touching = new HashSet<(int, int)>();
 
         static List<Collider2D> Colliders() => Engine.objects.Where(o => o.activeInHierarchy)
@@ -179,6 +199,19 @@ namespace UnityEngine
                     { gameObject = bodyB != null ? bodyB.gameObject : b.gameObject, relativeVelocity = vb - va, otherRigidbody = bodyB });
                 Engine.SendTo(b.gameObject, "OnCollisionEnter2D", new Collision2D
                     { gameObject = bodyA != null ? bodyA.gameObject : a.gameObject, relativeVelocity = va - vb, otherRigidbody = bodyA });
+            }
+            Rest(colliders);
+        }
+
+        // A falling body that sinks into the ground from above is moved back up onto it and stops falling.
+        static void Rest(List<Collider2D> colliders)
+        {
+            var bodyOf = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
+            List<Collider2D> ground = colliders.Where(c => bodyOf[c] == null && !c.isTrigger).ToList();
+            foreach (var body in colliders.Where(c => !c.isTrigger && bodyOf[c] != null && bodyOf[c].Falls).GroupBy(c => bodyOf[c]))
+            {
+                float sink = body.SelectMany(c => ground.Select(c.SinkInto)).DefaultIfEmpty(0).Max();
+                if (sink > ContactOverlap) body.Key.Lift(sink - ContactOverlap);
             }
         }
     }
