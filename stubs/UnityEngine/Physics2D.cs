@@ -170,16 +170,17 @@ namespace UnityEngine
             foreach (Rigidbody2D body in Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Rigidbody2D>()).ToList())
                 body.Step(dt);
             List<Collider2D> colliders = Colliders();
+            var bodyOf = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
             var now = new HashSet<(int, int)>();
             var begun = new List<(Collider2D, Rigidbody2D, Collider2D, Rigidbody2D)>();
             for (int i = 0; i < colliders.Count; i++)
             {
                 Collider2D a = colliders[i];
-                Rigidbody2D bodyA = a.attachedRigidbody;
+                Rigidbody2D bodyA = bodyOf[a];
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider2D b = colliders[j];
-                    Rigidbody2D bodyB = b.attachedRigidbody;
+                    Rigidbody2D bodyB = bodyOf[b];
                     if ((bodyA == null && bodyB == null) || bodyA == bodyB || !a.Overlaps(b)) continue;
                     now.Add((a.id, b.id));
                     if (!touching.Contains((a.id, b.id))) begun.Add((a, bodyA, b, bodyB));
@@ -200,13 +201,12 @@ namespace UnityEngine
                 Engine.SendTo(b.gameObject, "OnCollisionEnter2D", new Collision2D
                     { gameObject = bodyA != null ? bodyA.gameObject : a.gameObject, relativeVelocity = va - vb, otherRigidbody = bodyA });
             }
-            Rest(colliders);
+            Rest(colliders, bodyOf);
         }
 
         // A falling body that sinks into the ground from above is moved back up onto it and stops falling.
-        static void Rest(List<Collider2D> colliders)
+        static void Rest(List<Collider2D> colliders, Dictionary<Collider2D, Rigidbody2D> bodyOf)
         {
-            var bodyOf = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
             List<Collider2D> ground = colliders.Where(c => bodyOf[c] == null && !c.isTrigger).ToList();
             foreach (var body in colliders.Where(c => !c.isTrigger && bodyOf[c] != null && bodyOf[c].Falls).GroupBy(c => bodyOf[c]))
             {
