@@ -254,7 +254,7 @@ public class LevelJobsTests
         Assert.Equal(GameController.ragdollLayerID, zombie.gameObject.layer);
         Assert.False(zombie.isGoal);
         Assert.True(zombie._rigidbody2D.velocity.magnitude > 0);
-        Assert.Equal(2, car.zombiesGunHit); // Gun counts one, LevelUIController.UpdateAmmunationText one more, as the first commit does
+        Assert.Equal(1, car.zombiesGunHit);
         Transform firePoint = car.GetComponentsInChildren<Gun>()[0].firePoint;
         Assert.Equal(1, firePoint.childCount);
         Play.Run(0.1f);
@@ -262,7 +262,7 @@ public class LevelJobsTests
 
         Place(Play.Find("BigZombie"), car, 4);
         Play.Run(0.05f);
-        Assert.Equal(2 + 3 + 1, car.zombiesGunHit);
+        Assert.Equal(1 + 3, car.zombiesGunHit);
         Assert.Equal(GameController.ragdollLayerID, Play.Find("BigZombie").layer);
         Play.NoErrors();
     }

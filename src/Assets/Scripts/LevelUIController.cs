@@ -394,7 +394,6 @@ public class LevelUIController : MonoBehaviour
 	public void UpdateAmmunationText(int ammunationCnt)
 	{
 		ammunationText.text = ammunationCnt.ToString();
-		carController.zombiesGunHit++;
 	}
 
 	public void ShowAmmunationCounter(bool show)
