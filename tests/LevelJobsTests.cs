@@ -303,7 +303,17 @@ public class LevelJobsTests
         Assert.Equal(RigidbodyType2D.Static, box._rigidbody2D.bodyType);
         Play.Get<LevelUIController>().GasUp();
         Play.Run(4);
-        Assert.Equal(3, box.disabledFragmentsOnScene);
+        Assert.False(box.gameObject.activeSelf);
+        Assert.True(box._meshRenderer.enabled);
+
+        // reused, as a pool hands it out again: broken and restored once more
+        box.gameObject.SetActive(true);
+        Place(box.gameObject, car, 10);
+        Play.Drive(1.2f);
+        while (box._meshRenderer.enabled && car.transform.position.x < box.transform.position.x) Play.Run(Engine.frameTime);
+        Assert.False(box._meshRenderer.enabled);
+        Play.Get<LevelUIController>().GasUp();
+        Play.Run(4);
         Assert.False(box.gameObject.activeSelf);
         Assert.True(box._meshRenderer.enabled);
         Play.NoErrors();

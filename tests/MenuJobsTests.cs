@@ -63,6 +63,7 @@ public class MenuJobsTests
     {
         Play.NewInstall();
         PlayerPrefsX.SetBool("showIntro", false);
+        PlayerPrefs.SetInt("playerMoney", 120);
         Play.Start();
         Play.Run(1.5f);
 
@@ -88,6 +89,7 @@ public class MenuJobsTests
         Assert.True(PlayerPrefs.HasKey("tutorialStep2"));
         Assert.True(Menu.playBtnTutorialLeftArrow.activeSelf);
         Assert.Equal(1, GameProperties.Instance.unlockedUpdatesLevel[0][GameProperties.FUEL_ID]);
+        Assert.Equal(70, MoneyController.playerMoney);
 
         Menu.ShowMap();
         Play.Run(1);

@@ -820,7 +820,7 @@ public class MapController : MonoBehaviour
 
         if (PlayerPrefs.HasKey("gameFinished"))
         {
-            checkpointCount = 11;
+            checkpointCount = 12;
 
             for (int i = 0; i < checkpointCount - 1; i++)
             {

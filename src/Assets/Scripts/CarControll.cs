@@ -18,7 +18,7 @@ public class CarControll : MonoBehaviour
     public float turboBurnRate = 1f;
 
     [Space(15), Header("Speed")]
-    public float maxSpeed = -3000f;
+    public float maxSpeed = 3000f;
     public float accelerationRate = 1000f;
     public float decelerationRate = 800f;
 
@@ -370,7 +370,7 @@ public class CarControll : MonoBehaviour
 
             Vector3 forwardProjectedAfter = Vector3.Project(crossAfter, transform.forward);
 
-            _rigidbody2D.AddTorque(forwardProjectedAfter.z * stabilitySpeed * GetSin(transform.localRotation.eulerAngles.z));
+            _rigidbody2D.AddTorque(forwardProjectedAfter.z * stabilitySpeed * GetSin(transform.localRotation.eulerAngles.z * Mathf.Deg2Rad));
         }
     }
 

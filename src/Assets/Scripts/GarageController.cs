@@ -708,7 +708,6 @@ public class GarageController : MonoBehaviour {
                 menuUIController.SetFuelTutorialArrows(false);
                 menuUIController.SetBuyBtnTutorialArrows(false);
                 CloseUpdateWindow();                
-                MoneyController.BuySomething(updateToBuyPrice);
                 menuUIController.UpdatePlayersMoneyText();
                 isFromBuy = true;
             }

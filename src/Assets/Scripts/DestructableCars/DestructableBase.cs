@@ -112,6 +112,7 @@ public class DestructableBase : MonoBehaviour
     public void RestoreGameObject()
     {
         this.gameObject.SetActive(false);
+        disabledFragmentsOnScene = 0;
         _meshRenderer.enabled = true;
         _boxCollider2D.enabled = true;
         _rigidbody2D.bodyType = RigidbodyType2D.Dynamic;
