@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Analytics;
@@ -225,7 +226,7 @@ public class LevelUIController : MonoBehaviour
 
 	private bool isTurboDown;
 
-	private int actualScreen;
+	private ActualScreen actualScreen;
 
 	private bool garageBtnBlocked;
 
@@ -237,17 +238,17 @@ public class LevelUIController : MonoBehaviour
 
 	private void Start()
 	{
-		actualScreen = 0;
+		actualScreen = ActualScreen.GAME;
 	}
 
 	public void SetActualScreen(ActualScreen actualScreen)
 	{
-		this.actualScreen = (int)actualScreen;
+		this.actualScreen = actualScreen;
 	}
 
 	private void OnApplicationPause()
 	{
-		if (actualScreen == 0)
+		if (actualScreen == ActualScreen.GAME)
 		{
 			print("on pause");
 			ShowPause();
@@ -491,7 +492,7 @@ public class LevelUIController : MonoBehaviour
 
 	public void ShowPause()
 	{
-		actualScreen = 1;
+		actualScreen = ActualScreen.PAUSESCREEN;
 		LeanTween.pauseAll();
 		timeScaleBeforePause = Time.timeScale;
 		levelMusicController.PlayClickSound();
@@ -513,7 +514,7 @@ public class LevelUIController : MonoBehaviour
 		{
 			pauseBgColor.a = a;
 			pauseBackgroundSprite.color = pauseBgColor;
-		}).setOnComplete((Action)delegate
+		}).setOnComplete(() =>
 		{
 			UiBlockerGamePause.SetActive(false);
 			pauseScreen.SetActive(false);
@@ -525,7 +526,7 @@ public class LevelUIController : MonoBehaviour
 			LeanTween.resumeAll();
 		});
 		LeanTween.moveLocalY(pauseWindow, -3.4f, 0.25f);
-		actualScreen = 0;
+		actualScreen = ActualScreen.GAME;
 	}
 
 	public void ShowInstructions()
@@ -549,7 +550,7 @@ public class LevelUIController : MonoBehaviour
 		{
 			instructionBgColor.a = a;
 			instructionBackgroundSprite.color = instructionBgColor;
-		}).setOnComplete((Action)delegate
+		}).setOnComplete(() =>
 		{
 			UiBlockerPauseInstructions.SetActive(false);
 			instructionScreen.SetActive(false);
@@ -630,7 +631,7 @@ public class LevelUIController : MonoBehaviour
 		garageBtnBlocked = true;
 		adsBtnBlocked = true;
 		totalPriceValue = 0f;
-		actualScreen = 2;
+		actualScreen = ActualScreen.RESULTSCREEN;
 		carController.StopSlowCoroutine();
 		sectionEndTime = DateTime.UtcNow;
 		resultScreenBgColor = resultScreenBgSprite.color;
@@ -686,7 +687,7 @@ public class LevelUIController : MonoBehaviour
 		{
 			LeanTween.value(0f, zombiesKilled, 0.5f).setOnUpdate(delegate(float a)
 			{
-				firstTextZom = string.Concat(Mathf.CeilToInt(a));
+				firstTextZom = Mathf.CeilToInt(a).ToString();
 			}).setDelay(1.3f);
 			LeanTween.value(0f, zombiesDiff, 0.5f).setOnUpdate(delegate(float a)
 			{
@@ -698,7 +699,7 @@ public class LevelUIController : MonoBehaviour
 		{
 			LeanTween.value(0f, zombiesKilled, 0.5f).setOnUpdate(delegate(float a)
 			{
-				firstTextZom = string.Concat(Mathf.CeilToInt(a));
+				firstTextZom = Mathf.CeilToInt(a).ToString();
 			}).setDelay(1.3f);
 			LeanTween.value(0f, zombiesDiff, 0.5f).setOnUpdate(delegate(float a)
 			{
@@ -714,8 +715,7 @@ public class LevelUIController : MonoBehaviour
 		}).setDelay(1.3f);
 		TimeSpan sectionTime = sectionEndTime - sectionStartTime;
 		float distanceInMeters = distance * Utils.unitToMeterConst;
-		double metersPerSecond = distanceInMeters / (float)sectionTime.TotalSeconds;
-		float speed = (float)metersPerSecond;
+		float speed = distanceInMeters / (float)sectionTime.TotalSeconds;
 		float avgSpeed = speed * Utils.msToKmhConst / 1.8f;
 		float avgSpeedDiff = avgSpeed - gameController.maxAvgSpeed;
 		string firstTextAvgSpd = string.Empty;
@@ -726,7 +726,7 @@ public class LevelUIController : MonoBehaviour
 		{
 			LeanTween.value(0f, avgSpeed, 0.5f).setOnUpdate(delegate(float a)
 			{
-				firstTextAvgSpd = string.Concat(Mathf.CeilToInt(a));
+				firstTextAvgSpd = Mathf.CeilToInt(a).ToString();
 			}).setDelay(2f);
 			LeanTween.value(0f, avgSpeedDiff, 0.5f).setOnUpdate(delegate(float a)
 			{
@@ -738,7 +738,7 @@ public class LevelUIController : MonoBehaviour
 		{
 			LeanTween.value(0f, avgSpeed, 0.5f).setOnUpdate(delegate(float a)
 			{
-				firstTextAvgSpd = string.Concat(Mathf.CeilToInt(a));
+				firstTextAvgSpd = Mathf.CeilToInt(a).ToString();
 			}).setDelay(2f);
 			LeanTween.value(0f, avgSpeedDiff, 0.5f).setOnUpdate(delegate(float a)
 			{
@@ -746,7 +746,7 @@ public class LevelUIController : MonoBehaviour
 				avgSpeedValue.text = Utils.GetResultScreenText(Utils.fontName, Utils.greenFontMaterial, firstTextAvgSpd, secondTextAvgSpd);
 			}).setDelay(2f);
 		}
-		float avgSpeedPrice = avgSpeed * Utils.zombiesUnitPrice;
+		float avgSpeedPrice = avgSpeed * Utils.avgSpeedUnitPrice;
 		avgSpeedPrice = Mathf.CeilToInt(avgSpeedPrice);
 		LeanTween.value(0f, avgSpeedPrice, 0.5f).setOnUpdate(delegate(float a)
 		{
@@ -757,7 +757,7 @@ public class LevelUIController : MonoBehaviour
 		{
 			totalPrice.text = Mathf.CeilToInt(a) + " $";
 			addPrice.text = "+" + Mathf.CeilToInt(a) + " $";
-		}).setOnComplete((Action)delegate
+		}).setOnComplete(() =>
 		{
 			garageBtnBlocked = false;
 			adsBtnBlocked = false;
@@ -776,8 +776,7 @@ public class LevelUIController : MonoBehaviour
 		int lastUpgrade = PlayerPrefs.GetInt("lastUpgratedUpgrade");
 		float lastDistance = PlayerPrefs.GetFloat("lastDistance");
 		float distanceDiffSinceLast = distanceMeters - lastDistance;
-		string eventName = "resultEvent";
-		AnalyticsEvent.Custom(eventName, new global::System.Collections.Generic.Dictionary<string, object>
+		AnalyticsEvent.Custom("resultEvent", new Dictionary<string, object>
 		{
 			{
 				"sectionNumber",
@@ -838,28 +837,28 @@ public class LevelUIController : MonoBehaviour
 		LeanTween.value(totalPriceValue, totalPriceValue * 2f, 1f).setOnUpdate(delegate(float a)
 		{
 			totalPrice.text = Mathf.CeilToInt(a) + " $";
-		}).setOnComplete((Action)delegate
+		}).setOnComplete(() =>
 		{
 			garageBtnBlocked = false;
 		})
-			.setOnStart((Action)delegate
+			.setOnStart(() =>
 			{
 				for (int i = 0; i < 25; i++)
 				{
 					Color coinColor = Color.white;
-					GameObject coinObject = UnityEngine.Object.Instantiate(coin);
+					GameObject coinObject = Instantiate(coin);
 					tk2dSprite coinSprite = coinObject.GetComponent<tk2dSprite>();
-					LeanTween.move(coinObject, bezierPath.pts, 0.42f).setDelay((float)i * 0.048f);
+					LeanTween.move(coinObject, bezierPath.pts, 0.42f).setDelay(i * 0.048f);
 					LeanTween.value(0f, 1f, 0.04f).setOnUpdate(delegate(float a)
 					{
 						coinColor.a = a;
 						coinSprite.color = coinColor;
-					}).setDelay((float)i * 0.048f);
+					}).setDelay(i * 0.048f);
 					LeanTween.value(1f, 0f, 0.04f).setOnUpdate(delegate(float a)
 					{
 						coinColor.a = a;
 						coinSprite.color = coinColor;
-					}).setDelay(0.38f + (float)i * 0.048f);
+					}).setDelay(0.38f + i * 0.048f);
 				}
 				LeanTween.scale(totalPrice.gameObject, Vector3.one * 1.15f, 0.13f).setLoopPingPong(5);
 			})
@@ -876,21 +875,21 @@ public class LevelUIController : MonoBehaviour
 		float lineLength = Vector3.Distance(pointA.position, pointB.position);
 		pointALine = pointA.position;
 		pointALine.x += lineLength / 5f;
-		pointALine.y = uiCamera.ScreenToWorldPoint(new Vector3(0f, (float)Screen.height - (float)Screen.height / 20f, 0f)).y;
+		pointALine.y = uiCamera.ScreenToWorldPoint(new Vector3(0f, Screen.height - Screen.height / 20f, 0f)).y;
 		Vector3 pointBLine = pointB.position;
 		pointBLine.x -= lineLength / 5f;
-		pointBLine.y = uiCamera.ScreenToWorldPoint(new Vector3(0f, (float)Screen.height - (float)Screen.height / 20f, 0f)).y;
+		pointBLine.y = uiCamera.ScreenToWorldPoint(new Vector3(0f, Screen.height - Screen.height / 20f, 0f)).y;
 		lineRenderer.SetPositions(new Vector3[2] { pointALine, pointBLine });
 		float usableLength = lineLength - 2f * lineLength / 5f;
-		unit = usableLength / (float)Utils.GetLevelDistance(gameController.actualLevel - 1);
+		unit = usableLength / Utils.GetLevelDistance(gameController.actualLevel - 1);
 		int actualSection = gameController.actualSection;
 		int actualLevel = gameController.actualLevel;
-		float checkpointX = pointALine.x + unit * (float)Utils.GetSectionDistance(actualLevel, 1);
+		float checkpointX = pointALine.x + unit * Utils.GetSectionDistance(actualLevel, 1);
 		Vector3 checkpointPos = checkpoint1.transform.position;
 		checkpointPos.x = checkpointX;
 		checkpointPos.y = pointBLine.y;
 		checkpoint1.transform.position = checkpointPos;
-		checkpointX = pointALine.x + unit * (float)(Utils.GetSectionDistance(actualLevel, 1) + Utils.GetSectionDistance(actualLevel, 2));
+		checkpointX = pointALine.x + unit * (Utils.GetSectionDistance(actualLevel, 1) + Utils.GetSectionDistance(actualLevel, 2));
 		checkpointPos = checkpoint2.transform.position;
 		checkpointPos.x = checkpointX;
 		checkpointPos.y = pointBLine.y;
@@ -900,7 +899,7 @@ public class LevelUIController : MonoBehaviour
 		case 3:
 		{
 			Vector3 markerPos = pointALine;
-			markerPos.x += unit * (float)(Utils.GetSectionDistance(actualLevel, actualSection - 1) + Utils.GetSectionDistance(actualLevel, actualSection - 2));
+			markerPos.x += unit * (Utils.GetSectionDistance(actualLevel, actualSection - 1) + Utils.GetSectionDistance(actualLevel, actualSection - 2));
 			markerPos.y = pointBLine.y;
 			carPositonMarker.transform.position = markerPos;
 			carMarkerX = carPositonMarker.transform.position.x;
@@ -910,7 +909,7 @@ public class LevelUIController : MonoBehaviour
 		case 2:
 		{
 			Vector3 markerPos = pointALine;
-			markerPos.x += unit * (float)Utils.GetSectionDistance(actualLevel, actualSection - 1);
+			markerPos.x += unit * Utils.GetSectionDistance(actualLevel, actualSection - 1);
 			markerPos.y = pointBLine.y;
 			carPositonMarker.transform.position = markerPos;
 			carMarkerX = carPositonMarker.transform.position.x;
@@ -928,7 +927,7 @@ public class LevelUIController : MonoBehaviour
 		}
 		}
 		Vector3 pos = default(Vector3);
-		pos.x = carMarkerX + (float)gameController.maxDistance * unit;
+		pos.x = carMarkerX + gameController.maxDistance * unit;
 		pos.y = carPositonMarker.transform.position.y + 0.2f;
 		bestDistanceMarker.transform.position = pos;
 		Vector3 skullPos = pointBLine;
@@ -948,13 +947,13 @@ public class LevelUIController : MonoBehaviour
 	{
 		glare.gameObject.SetActive(true);
 		rewardBtnGlareStartPos = glare.transform.localPosition;
-		LeanTween.moveLocal(glare, -rewardBtnGlareStartPos, 1.2f).setOnComplete((Action)delegate
+		LeanTween.moveLocal(glare, -rewardBtnGlareStartPos, 1.2f).setOnComplete(() =>
 		{
 			glare.transform.localPosition = rewardBtnGlareStartPos;
 		});
-		LeanTween.delayedCall(glare.gameObject, 2.1f, (Action)delegate
+		LeanTween.delayedCall(glare.gameObject, 2.1f, () =>
 		{
-			LeanTween.moveLocal(glare, -rewardBtnGlareStartPos, 1.2f).setOnComplete((Action)delegate
+			LeanTween.moveLocal(glare, -rewardBtnGlareStartPos, 1.2f).setOnComplete(() =>
 			{
 				glare.transform.localPosition = rewardBtnGlareStartPos;
 			});
