@@ -137,8 +137,8 @@ public class CarControll : MonoBehaviour
         }
         CircleCollider2D frontWheelCC2D = frontWheel.GetComponent<CircleCollider2D>();
 
-        tk2dSprite frontWhellTk2dSprite = backWheel.GetComponent<tk2dSprite>();
-        Bounds bounds = frontWhellTk2dSprite.GetBounds();
+        tk2dSprite backWheelTk2dSprite = backWheel.GetComponent<tk2dSprite>();
+        Bounds bounds = backWheelTk2dSprite.GetBounds();
         float rad = bounds.size.x / 2;
 
         frontWheelCC2D.radius = backWheelCC2D.radius = wheelSize = rad;
@@ -158,17 +158,17 @@ public class CarControll : MonoBehaviour
 
     void FixedUpdate()
     {
-        backWheelGrounded = (bool)Physics2D.OverlapCircle(backWheel.transform.position, wheelSize, groundLayerID);
-        frontWheelGrounded = (bool)Physics2D.OverlapCircle(frontWheel.transform.position, wheelSize, groundLayerID);
+        backWheelGrounded = Physics2D.OverlapCircle(backWheel.transform.position, wheelSize, groundLayerID);
+        frontWheelGrounded = Physics2D.OverlapCircle(frontWheel.transform.position, wheelSize, groundLayerID);
 
         if (!backWheelGrounded)
         {
-            backWheelGrounded = (bool)Physics2D.OverlapCircle(backWheel.transform.position, wheelSize, destObjLayerID);
+            backWheelGrounded = Physics2D.OverlapCircle(backWheel.transform.position, wheelSize, destObjLayerID);
         }
 
         if(!frontWheelGrounded)
         {
-            frontWheelGrounded = (bool)Physics2D.OverlapCircle(frontWheel.transform.position, wheelSize, destObjLayerID);
+            frontWheelGrounded = Physics2D.OverlapCircle(frontWheel.transform.position, wheelSize, destObjLayerID);
         }
 
         carAngle = transform.rotation.eulerAngles.z;
@@ -287,7 +287,7 @@ public class CarControll : MonoBehaviour
                 }
                 else
                 {
-                    canActivateTurboInAir = (bool)Physics2D.OverlapCircle(thrusterCircle.transform.position, thrusterCircleSize, groundLayerID);
+                    canActivateTurboInAir = Physics2D.OverlapCircle(thrusterCircle.transform.position, thrusterCircleSize, groundLayerID);
                     if (canActivateTurboInAir)
                     {
                         if (_rigidbody2D.velocity.magnitude < turboMaxSpeed)
@@ -360,7 +360,7 @@ public class CarControll : MonoBehaviour
         //Stability
         if (backWheelGrounded == false && frontWheelGrounded == false && isTurboEnabled == false && torqueDir == 0)
         {
-            if ((bool)Physics2D.OverlapCircle(torqueOnTopCircle.transform.position, torqueOnTopCircleSize, groundLayerID))
+            if (Physics2D.OverlapCircle(torqueOnTopCircle.transform.position, torqueOnTopCircleSize, groundLayerID))
             {
                 return;
             }

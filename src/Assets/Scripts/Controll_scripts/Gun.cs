@@ -55,7 +55,7 @@ public class Gun : MonoBehaviour
 
     void Effect()
     {
-        Transform muzzleFlashGO = Instantiate(muzzleFlashPrefab, firePoint.position, firePoint.rotation) as Transform;
+        Transform muzzleFlashGO = Instantiate(muzzleFlashPrefab, firePoint.position, firePoint.rotation);
         muzzleFlashGO.parent = firePoint;
 
         if (GameProperties.isSoundsEnabled)

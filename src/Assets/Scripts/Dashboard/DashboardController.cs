@@ -48,7 +48,7 @@ public class DashboardController : MonoBehaviour {
         currentTurbo = carController.curentTurbo;
         turboHandActualTilt = turboHandLeftTilt - (currentTurbo * turboAmmontPerUnit);
 
-        carSpeed = carsRigidBody2D.velocity.magnitude * 3.6f * 1;
+        carSpeed = carsRigidBody2D.velocity.magnitude * Utils.msToKmhConst;
         speedHandActualTilt = Mathf.Clamp(speedHandLeftTilt - carSpeed, speedHandRightTilt, speedHandLeftTilt);
         speedHand.transform.rotation = Quaternion.Euler(0f, 0f, speedHandActualTilt);
 
