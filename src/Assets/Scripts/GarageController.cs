@@ -382,7 +382,7 @@ public class GarageController : MonoBehaviour {
             menuUIController.menuMusicController.PlayDrillSound();
         }
 
-        if (gameProperties.unlockedUpdatesLevel[gameController.actualCarIndex][1] + 1 == 2 && clickedButtonIndex == 1 && !isFromBuy)
+        if (gameProperties.unlockedUpdatesLevel[gameController.actualCarIndex][GameProperties.WHEEL_ID] + 1 == 2 && clickedButtonIndex == GameProperties.WHEEL_ID && !isFromBuy)
         {
             print("down");
             menuUIController.MoveCarDown(carInGarageGraphics);
@@ -517,12 +517,12 @@ public class GarageController : MonoBehaviour {
         {
             return;
         }
-        if (!PlayerPrefs.HasKey("tutorialStep2") && num != 4)
+        if (!PlayerPrefs.HasKey("tutorialStep2") && num != GameProperties.FUEL_ID)
         {
             return;
         }
 
-        if (!PlayerPrefs.HasKey("tutorialStep2") && num == 4)
+        if (!PlayerPrefs.HasKey("tutorialStep2") && num == GameProperties.FUEL_ID)
         {
             menuUIController.menuMusicController.PlaySwooshSound();
             clickedButtonIndex = num;
@@ -570,7 +570,7 @@ public class GarageController : MonoBehaviour {
             updateWindowsBackground[clickedButtonIndex].SetSprite(Utils.updateBackgroundOff);
             SetActiveUpgrades();
             menuUIController.menuMusicController.PlayClickSound();
-            if (gameProperties.unlockedUpdatesLevel[gameController.actualCarIndex][1] + 1 == 2 && clickedButtonIndex == 1)
+            if (gameProperties.unlockedUpdatesLevel[gameController.actualCarIndex][GameProperties.WHEEL_ID] + 1 == 2 && clickedButtonIndex == GameProperties.WHEEL_ID)
             {
                 print("down 1");
                 menuUIController.MoveCarDown(carInGarageGraphics);
@@ -715,14 +715,12 @@ public class GarageController : MonoBehaviour {
             {
 
                 // custom analytics
-                string eventName = "buy_event";
-
                 Dictionary<string, object> buyEvent_params = new Dictionary<string, object>();
                 buyEvent_params.Add("buy_event_coins", MoneyController.playerMoney);
                 buyEvent_params.Add("buy_event_upgradenumber", clickedButtonIndex);
                 buyEvent_params.Add("buy_event_levelnumber", gameController.actualLevel);
                 buyEvent_params.Add("buy_event_sectionnumber", gameController.actualSection);
-                AnalyticsEvent.Custom(eventName, buyEvent_params);
+                AnalyticsEvent.Custom("buy_event", buyEvent_params);
                 print(clickedButtonIndex);
 
                 MoneyController.BuySomething(updateToBuyPrice);

@@ -53,12 +53,11 @@ public class UnityVideoAds : MonoBehaviour
                 Debug.Log("The ad was successfully shown.");
                 if (inMenu)
                 {
-                    string str = "garage_ad";
                     var dictionary = new Dictionary<string, object>();
                     dictionary.Add("coinsBeforeAd", MoneyController.playerMoney);
                     dictionary.Add("levelnumber", gameController.actualLevel);
                     dictionary.Add("sectionnumber", gameController.actualSection);
-                    AnalyticsEvent.Custom(str, dictionary); 
+                    AnalyticsEvent.Custom("garage_ad", dictionary); 
                     
                     MoneyController.AddMoney(150);
                     menuUIController.garageController.SetUpdatePrices();
@@ -66,10 +65,9 @@ public class UnityVideoAds : MonoBehaviour
                 }
                 else //fini bittikten sonra
                 {
-                    string str = "coinsAfterAd";
                     var dictionary = new Dictionary<string, object>();
                     dictionary.Add("coinsAfterAd", levelUIController.totalPriceValue * 2);
-                    AnalyticsEvent.Custom(str, dictionary); 
+                    AnalyticsEvent.Custom("coinsAfterAd", dictionary); 
                     
                     MoneyController.AddMoney((int)levelUIController.totalPriceValue * 2);
                     levelUIController.addButton.SetActive(true);
