@@ -666,9 +666,9 @@ public class MapController : MonoBehaviour
             }
         }
 
-        GameObject tmp = Instantiate(lineRenderer, Vector3.zero, Quaternion.identity, lineRenderersParent.transform);
-        LineRenderRepeat tmp2 = tmp.GetComponent<LineRenderRepeat>();
-        var l_scale = tmp2.line.widthMultiplier;
+        GameObject lineObject = Instantiate(lineRenderer, Vector3.zero, Quaternion.identity, lineRenderersParent.transform);
+        LineRenderRepeat dottedLine = lineObject.GetComponent<LineRenderRepeat>();
+        var l_scale = dottedLine.line.widthMultiplier;
         float offset = 3.0f;
 
 
@@ -799,13 +799,13 @@ public class MapController : MonoBehaviour
         int checkpointCount = (actLevel - 1) * 3 + actSection;
         for (int i = 0; i < checkpointCount - 1; i++)
         {
-            GameObject tmp = Instantiate(lineRenderer, Vector3.zero, Quaternion.identity, lineRenderersParent.transform);
-            LineRenderRepeat tmp2 = tmp.GetComponent<LineRenderRepeat>();
+            GameObject lineObject = Instantiate(lineRenderer, Vector3.zero, Quaternion.identity, lineRenderersParent.transform);
+            LineRenderRepeat dottedLine = lineObject.GetComponent<LineRenderRepeat>();
             
-            tmp2.startPos = checkpoints[i].transform.position;
-            tmp2.endPos = checkpoints[i + 1].transform.position;
-            tmp2.animate = false;
-            tmp2.Draw();
+            dottedLine.startPos = checkpoints[i].transform.position;
+            dottedLine.endPos = checkpoints[i + 1].transform.position;
+            dottedLine.animate = false;
+            dottedLine.Draw();
         }
     }
 
@@ -824,26 +824,26 @@ public class MapController : MonoBehaviour
 
             for (int i = 0; i < checkpointCount - 1; i++)
             {
-                GameObject tmp = Instantiate(lineRenderer, Vector3.zero, Quaternion.identity, lineRenderersParent.transform);
-                LineRenderRepeat tmp2 = tmp.GetComponent<LineRenderRepeat>();
+                GameObject lineObject = Instantiate(lineRenderer, Vector3.zero, Quaternion.identity, lineRenderersParent.transform);
+                LineRenderRepeat dottedLine = lineObject.GetComponent<LineRenderRepeat>();
 
-                tmp2.startPos = checkpoints[i].transform.position;
-                tmp2.endPos = checkpoints[i + 1].transform.position;
-                tmp2.animate = false;
-                tmp2.Draw();
+                dottedLine.startPos = checkpoints[i].transform.position;
+                dottedLine.endPos = checkpoints[i + 1].transform.position;
+                dottedLine.animate = false;
+                dottedLine.Draw();
             }
         }
         else
         {
             for (int i = 0; i < checkpointCount - 1; i++)
             {
-                GameObject tmp = Instantiate(lineRenderer, Vector3.zero, Quaternion.identity, lineRenderersParent.transform);
-                LineRenderRepeat tmp2 = tmp.GetComponent<LineRenderRepeat>();
+                GameObject lineObject = Instantiate(lineRenderer, Vector3.zero, Quaternion.identity, lineRenderersParent.transform);
+                LineRenderRepeat dottedLine = lineObject.GetComponent<LineRenderRepeat>();
 
-                tmp2.startPos = checkpoints[i].transform.position;
-                tmp2.endPos = checkpoints[i + 1].transform.position;
-                tmp2.animate = false;
-                tmp2.Draw();
+                dottedLine.startPos = checkpoints[i].transform.position;
+                dottedLine.endPos = checkpoints[i + 1].transform.position;
+                dottedLine.animate = false;
+                dottedLine.Draw();
             }
         }       
     }
@@ -857,13 +857,13 @@ public class MapController : MonoBehaviour
         int checkpointCount = (actLevel - 1) * 3 + actSection - 1;
 
         // Slow point to point line randerer animation
-        GameObject tmp = Instantiate(lineRenderer, Vector3.zero, Quaternion.identity, lineRenderersParent.transform);
-        LineRenderRepeat tmp2 = tmp.GetComponent<LineRenderRepeat>();      
-        tmp2.startPos = checkpoints[checkpointCount - 1].transform.position;
-        tmp2.endPos = checkpoints[checkpointCount].transform.position;
-        tmp2.animationTime = 1f;
-        tmp2.animate = true;
-        tmp2.Draw();
+        GameObject lineObject = Instantiate(lineRenderer, Vector3.zero, Quaternion.identity, lineRenderersParent.transform);
+        LineRenderRepeat dottedLine = lineObject.GetComponent<LineRenderRepeat>();      
+        dottedLine.startPos = checkpoints[checkpointCount - 1].transform.position;
+        dottedLine.endPos = checkpoints[checkpointCount].transform.position;
+        dottedLine.animationTime = 1f;
+        dottedLine.animate = true;
+        dottedLine.Draw();
 
         checkpointToUnlockID = checkpointCount;
         LeanTween.value(checkpoints[checkpointToUnlockID].gameObject, UnlockCheckpointColorFade, lockedRedCircleColor, redCircleColor, 0.4f).setDelay(2.0f);
