@@ -1,7 +1,7 @@
 using System.Globalization;
 using System.IO;
 
-// Jobs 29-30, then the rules and branches the jobs rest on.
+// The localized texts and the progress kept, then the rules and branches the game rests on.
 public class RulesTests
 {
     static string UpdatesFile => Application.persistentDataPath + GameProperties.Instance.unlockedUpdatesLevelFileName;

@@ -3,8 +3,8 @@ using System.IO;
 using UnityEngine.Advertisements;
 using UnityEngine.Analytics;
 
-// Jobs 1-13: the menu, as a player uses it from the program's start.
-public class MenuJobsTests
+// The menu, as a player uses it from the program's start.
+public class MenuTests
 {
     static MenuUIController Menu => Play.Get<MenuUIController>();
     static GarageController Garage => Play.Get<GarageController>();

@@ -1,8 +1,8 @@
 using UnityEngine.Advertisements;
 using UnityEngine.Analytics;
 
-// Jobs 14-28: a level section, as a player drives it from the garage's Play button.
-public class LevelJobsTests
+// A level section, as a player drives it from the garage's Play button.
+public class LevelTests
 {
     static LevelUIController UI => Play.Get<LevelUIController>();
     static GameController Game => Play.Get<GameController>();
